@@ -23,7 +23,6 @@ using System.Windows.Controls;
 using BootstrapperUI.Upgrade;
 using BootstrapperUI.Uninstall;
 using System.Windows.Threading;
-using BootstrapperUI.Restart;
 using BootstrapperUI.Progress;
 using BootstrapperUI.Finish;
 

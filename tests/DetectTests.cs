@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BootstrapperUI.Common;
 using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Microsoft.Win32;
@@ -40,12 +41,33 @@ namespace BootstrapperUI.Tests
         }
 
         [Fact]
-        public void SilentRunOnUnsupportedWindowsShutsDownWithoutScreen()
+        public void SilentRunClosesByItselfOnUnsupportedWindowsOrPreviousCLink()
+        {
+            Assert.Contains(
+                "InstallationMode = IncorrectVersion",
+                StartSilently(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion", "CurrentVersion", "6.0"));
+            Assert.Contains(
+                "Previous version is installed",
+                StartSilently(@"SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall\CLinkTest", "DisplayName", "CLink 3", "DisplayVersion", "3.0"));
+        }
+
+        /// <summary>
+        /// Starts the wizard through Run in silent mode with the given registry values, which it removes
+        /// afterwards, and checks that it quits without handing a screen to the dispatcher.
+        /// </summary>
+        /// <param name="keyPath">Key under HKLM.</param>
+        /// <param name="namesAndValues">Value names, each followed by its value.</param>
+        /// <returns>The engine's log lines.</returns>
+        private static List<string> StartSilently(string keyPath, params string[] namesAndValues)
         {
             Session session = new Session(display: Display.None);
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion"))
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(keyPath))
             {
-                key.SetValue("CurrentVersion", "6.0");
+                for (int i = 0; i < namesAndValues.Length; i += 2)
+                {
+                    key.SetValue(namesAndValues[i], namesAndValues[i + 1]);
+                }
+
                 try
                 {
                     ((IBootstrapperApplication)session.App).OnStartup();
@@ -53,12 +75,15 @@ namespace BootstrapperUI.Tests
                 }
                 finally
                 {
-                    key.DeleteValue("CurrentVersion");
+                    for (int i = 0; i < namesAndValues.Length; i += 2)
+                    {
+                        key.DeleteValue(namesAndValues[i]);
+                    }
                 }
             }
 
-            Assert.Contains("InstallationMode = IncorrectVersion", session.Engine.Lines);
             Assert.DoesNotContain(session.Engine.Lines, line => line.StartsWith("Bootstrapper callback failed"));
+            return session.Engine.Lines;
         }
     }
 }

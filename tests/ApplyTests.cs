@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using BootstrapperUI.Common;
+using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
 using Xunit;
 
 namespace BootstrapperUI.Tests
@@ -19,7 +20,7 @@ namespace BootstrapperUI.Tests
             session.Detect().UpgradeViewModel.UpgradeCommand.Execute(null);
             session.PlanAndApply();
 
-            Assert.Equal(Microsoft.Tools.WindowsInstallerXml.Bootstrapper.LaunchAction.Install, session.Main.Model.PlannedAction);
+            Assert.Equal(LaunchAction.Install, session.Main.Model.PlannedAction);
             Assert.Contains("Planned related bundle {related}: Absent", session.Engine.Lines);
             Assert.Equal(new[] { session.Engine.BundleId }, XElement.Load(session.StateFile).Elements().Select(b => (string)b.Attribute("Id")));
         }
@@ -34,6 +35,9 @@ namespace BootstrapperUI.Tests
             Assert.Equal(" Copying new files", session.Main.ProgressViewModel.PackageMessage);
             Assert.Equal(100, session.Main.ProgressViewModel.Progress);
             Assert.Equal(0, session.Main.Model.Result);
+            IBootstrapperApplication application = session.App;
+            Assert.Equal(Result.Ok, application.OnExecuteMsiMessage("CLink4", InstallMessage.ActionStart, 0, "Action 10:00:01: CostFinalize", 0, new string[0], 0));
+            Assert.Equal(" Copying new files", session.Main.ProgressViewModel.PackageMessage);
 
             Session canceled = new Session();
             canceled.Detect().InstallViewModel.InstallCommand.Execute(null);
@@ -70,6 +74,14 @@ namespace BootstrapperUI.Tests
                 Assert.Equal(!remove, Directory.Exists(configFolder));
                 Assert.Empty(XElement.Load(session.StateFile).Elements());
             }
+
+            Session failing = new Session(installed: true);
+            failing.Engine.Packages.Last().ErrorCode = 1603;
+            failing.Detect().UninstallViewModel.RemoveConfigurationFiles = true;
+            Directory.CreateDirectory(configFolder);
+            failing.Main.UninstallViewModel.UninstallCommand.Execute(null);
+            failing.PlanAndApply();
+            Assert.True(Directory.Exists(configFolder));
         }
     }
 }

@@ -77,7 +77,7 @@ namespace BootstrapperUI.Progress
             this.app.ApplyBegin += this.OnApplyBegin;
             this.app.ApplyComplete += this.OnApplyComplete;
             this.app.CacheAcquireProgress += this.OnCacheAcquireProgress;
-            this.app.CacheAcquireComplete += this.OnCacheAcquireComplete;
+            this.app.CacheComplete += this.OnCacheComplete;
             this.app.ExecutePackageBegin += this.OnExecutePackageBegin;
             this.app.ExecuteMsiMessage += this.OnExecuteMsiMessage;
             this.app.ExecuteProgress += this.OnExecuteProgress;
@@ -327,8 +327,8 @@ namespace BootstrapperUI.Progress
             {
                 case InstallMessage.ActionStart:
                     string[] parsedMessage = e.Message.Split(new char[] { ':' });
-                    string[] actionParts = parsedMessage[3].Split(new char[] { '.' });
-                    if (!string.IsNullOrWhiteSpace(actionParts[1]))
+                    string[] actionParts = parsedMessage.Length > 3 ? parsedMessage[3].Split(new char[] { '.' }) : new string[0];
+                    if (actionParts.Length > 1 && !string.IsNullOrWhiteSpace(actionParts[1]))
                     {
                         this.PackageMessage = actionParts[1];
                     }
@@ -352,11 +352,11 @@ namespace BootstrapperUI.Progress
         }
 
         /// <summary>
-        /// CacheAcquireComplete handler.
+        /// CacheComplete handler.
         /// </summary>
         /// <param name="sender">Sender object.</param>
-        /// <param name="e">Cache Acquire Complete event argiument.</param>
-        private void OnCacheAcquireComplete(object sender, CacheAcquireCompleteEventArgs e)
+        /// <param name="e">Cache Complete event argiument.</param>
+        private void OnCacheComplete(object sender, CacheCompleteEventArgs e)
         {
             this.cacheProgress = 100;
             this.Progress = (this.cacheProgress + this.executeProgress) / 2;

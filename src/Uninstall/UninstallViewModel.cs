@@ -74,7 +74,7 @@ namespace BootstrapperUI.Uninstall
 
         private void OnApplyComplete(object sender, ApplyCompleteEventArgs e)
         {
-            if (!this.mainViewModel.IsCanceled && RemoveConfigurationFiles)
+            if (!this.mainViewModel.IsCanceled && e.Status == 0 && RemoveConfigurationFiles)
             {
                 try 
                 {

@@ -35,8 +35,7 @@ namespace BootstrapperUI.Tests
             Assert.Equal(" Copying new files", session.Main.ProgressViewModel.PackageMessage);
             Assert.Equal(100, session.Main.ProgressViewModel.Progress);
             Assert.Equal(0, session.Main.Model.Result);
-            IBootstrapperApplication application = session.App;
-            Assert.Equal(Result.Ok, application.OnExecuteMsiMessage("CLink4", InstallMessage.ActionStart, 0, "Action 10:00:01: CostFinalize", 0, new string[0], 0));
+            Assert.Equal(Result.Ok, ((IBootstrapperApplication)session.App).OnExecuteMsiMessage("CLink4", InstallMessage.ActionStart, 0, "Action 10:00:01: CostFinalize", 0, new string[0], 0));
             Assert.Equal(" Copying new files", session.Main.ProgressViewModel.PackageMessage);
 
             Session canceled = new Session();
@@ -63,25 +62,18 @@ namespace BootstrapperUI.Tests
         public void UninstallRemovesConfigurationFilesOnlyWhenAsked()
         {
             string configFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "CLink4");
-            foreach (bool remove in new[] { false, true })
+            foreach ((bool remove, int errorCode) run in new[] { (false, 0), (true, 0), (true, 1603) })
             {
                 Directory.CreateDirectory(configFolder);
                 Session session = new Session(installed: true);
-                session.Detect().UninstallViewModel.RemoveConfigurationFiles = remove;
+                session.Engine.Packages.Last().ErrorCode = run.errorCode;
+                session.Detect().UninstallViewModel.RemoveConfigurationFiles = run.remove;
                 session.Main.UninstallViewModel.UninstallCommand.Execute(null);
                 session.PlanAndApply();
 
-                Assert.Equal(!remove, Directory.Exists(configFolder));
-                Assert.Empty(XElement.Load(session.StateFile).Elements());
+                Assert.Equal(!run.remove || run.errorCode != 0, Directory.Exists(configFolder));
+                Assert.Equal(run.errorCode != 0, XElement.Load(session.StateFile).Elements().Any());
             }
-
-            Session failing = new Session(installed: true);
-            failing.Engine.Packages.Last().ErrorCode = 1603;
-            failing.Detect().UninstallViewModel.RemoveConfigurationFiles = true;
-            Directory.CreateDirectory(configFolder);
-            failing.Main.UninstallViewModel.UninstallCommand.Execute(null);
-            failing.PlanAndApply();
-            Assert.True(Directory.Exists(configFolder));
         }
     }
 }

@@ -397,7 +397,6 @@ namespace Burn
                 int overall = (i + 1) * 100 / this.Packages.Count;
                 if (this.Cancels(ba => ba.OnCacheAcquireProgress(id, id, 100, 100, overall))
                     || this.Cancels(ba => ba.OnCacheAcquireComplete(id, id, 0, 0))
-                    || (i == this.Packages.Count - 1 && this.Cancels(ba => { ba.OnCacheComplete(0); return Result.Ok; }))
                     || this.Cancels(ba => ba.OnExecutePackageBegin(id, true))
                     || this.Cancels(ba => ba.OnExecuteMsiMessage(id, InstallMessage.ActionStart, 0, ActionStart, 0, new string[0], 0))
                     || this.Cancels(ba => ba.OnExecuteProgress(id, 100, overall))

@@ -50,26 +50,26 @@ namespace BootstrapperUI.Common
             return isBadRegistryKeyFixed;
         }
 
-        private static bool CheckRegistryKey(RegistryKey rKey, string subKey)
+        private static bool CheckRegistryKey(RegistryKey rKey, string valueName)
         {
             bool isBadRegistryKeyFixed = false;
 
-            if (rKey != null && rKey.GetValueNames().Contains(subKey))
+            if (rKey != null && rKey.GetValueNames().Contains(valueName))
             {
-                if (rKey.GetValueKind(subKey) == RegistryValueKind.DWord)
+                if (rKey.GetValueKind(valueName) == RegistryValueKind.DWord)
                 {
-                    isBadRegistryKeyFixed = ((int)rKey.GetValue(subKey, 0) != 0);
+                    isBadRegistryKeyFixed = ((int)rKey.GetValue(valueName, 0) != 0);
                     if (isBadRegistryKeyFixed)
                     {
-                        SetDword(rKey, subKey, 0);
+                        SetDword(rKey, valueName, 0);
                     }
                 }
-                else if (rKey.GetValueKind(subKey) == RegistryValueKind.Binary)
+                else if (rKey.GetValueKind(valueName) == RegistryValueKind.Binary)
                 {
-                    isBadRegistryKeyFixed = (((byte[])rKey.GetValue(subKey, new byte[] { 0x00 }))[0] != 0x00);
+                    isBadRegistryKeyFixed = (((byte[])rKey.GetValue(valueName, new byte[] { 0x00 }))[0] != 0x00);
                     if (isBadRegistryKeyFixed)
                     {
-                        SetBinary(rKey, subKey, 0x00);
+                        SetBinary(rKey, valueName, 0x00);
                     }
                 }
             }
@@ -77,19 +77,19 @@ namespace BootstrapperUI.Common
             return isBadRegistryKeyFixed;
         }
 
-        private static void SetDword(RegistryKey rKey, string subKey, int value)
+        private static void SetDword(RegistryKey rKey, string valueName, int value)
         {
-            rKey.SetValue(subKey, value);
+            rKey.SetValue(valueName, value);
         }
 
-        private static void SetBinary(RegistryKey rKey, string subKey, byte[] value)
+        private static void SetBinary(RegistryKey rKey, string valueName, byte[] value)
         {
-            rKey.SetValue(subKey, value);
+            rKey.SetValue(valueName, value);
         }
 
-        private static void SetBinary(RegistryKey rKey, string subKey, byte value)
+        private static void SetBinary(RegistryKey rKey, string valueName, byte value)
         {
-            SetBinary(rKey, subKey, new byte[] { value });
+            SetBinary(rKey, valueName, new byte[] { value });
         }
     }
 }

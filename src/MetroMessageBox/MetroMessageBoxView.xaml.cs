@@ -31,10 +31,8 @@ namespace BootstrapperUI.MetroMessageBox
         {
             // ActualWidth is known once the window is laid out. For example, a 1920x1040 work area
             // at 0,0 and a 400x200 window give Left 760 and Top 420.
-            double windowWidth = this.ActualWidth;
-            double windowHeight = this.ActualHeight;
-            this.Left = (SystemParameters.WorkArea.Width - windowWidth) / 2 + SystemParameters.WorkArea.Left;
-            this.Top = (SystemParameters.WorkArea.Height - windowHeight) / 2 + SystemParameters.WorkArea.Top;
+            this.Left = (SystemParameters.WorkArea.Width - this.ActualWidth) / 2 + SystemParameters.WorkArea.Left;
+            this.Top = (SystemParameters.WorkArea.Height - this.ActualHeight) / 2 + SystemParameters.WorkArea.Top;
             base.OnActivated(e);
         }
 
